@@ -1,0 +1,7 @@
+namespace RENBENEX.Pulse.Services;
+
+public interface IConfigProvider
+{
+    Models.PulseConfig GetConfig();
+    void Refresh();
+}

@@ -1,0 +1,6 @@
+namespace RENBENEX.Pulse.Services;
+
+public interface IUptimeService
+{
+    TimeSpan GetUptime();
+}
