@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Windows.Threading;
 using RENBENEX.Pulse.Models;
 
@@ -17,6 +18,7 @@ public class MockConfigProvider : IConfigProvider
 
     public void Refresh()
     {
-        
+        ConfigurationManager.RefreshSection("appSettings");
+        _config = new PulseConfig();
     }
 }

@@ -38,7 +38,7 @@ public sealed class WpfToastNotificationService : INotificationService
                 _toast = new ToastWindow();
             }
             _toast.SizeToContent = SizeToContent.Height;
-            _toast.ShowToast("RENBENEX Pulse", msg, timeoutMs: timeout, snoozeCallback: null, tier: tier, days: days);
+            _toast.ShowToast("RENBENEX Pulse", msg, timeoutMs: timeout, onClick: null, tier: tier, days: days);
         });
     }
 }
