@@ -59,7 +59,6 @@ public class ReminderScheduler
     {
         var uptime = _uptimeService.GetUptime();
         var days = (int)Math.Floor(uptime.TotalDays);
-        var hours = (int)Math.Floor(uptime.TotalHours);
         var cfg = _configProvider.GetConfig();
         var tier = CalculateTier(days, cfg);
         TimeSpan? next = null;
