@@ -108,12 +108,10 @@ public static class IdentityDump
 
             // Token elevation / integrity (based on the actual token)
             sb.AppendLine("== Token ==");
-            bool isElevated;
-            bool okElev = TryGetIsElevated(id.Token, out isElevated);
+            bool okElev = TryGetIsElevated(id.Token, out var isElevated);
             sb.AppendLine($"IsElevated: {(okElev ? isElevated.ToString() : "(unknown)")}");
 
-            string integrity;
-            bool okInt = TryGetIntegrityLevel(id.Token, out integrity);
+            bool okInt = TryGetIntegrityLevel(id.Token, out var integrity);
             sb.AppendLine($"IntegrityLevel: {(okInt ? integrity : "(unknown)")}");
             sb.AppendLine();
 
