@@ -54,8 +54,7 @@ public class TrayIconService : IDisposable
         menu.Items.Add(aboutItem);
 
         var exitItem = new ToolStripMenuItem("Exit RENBENEX Pulse");
-        var canStop = CanUserStop();
-        exitItem.Enabled = canStop;
+        exitItem.Enabled = CanUserStop();
         exitItem.Click += (_, _) =>
         {
             if (!CanUserStop())
