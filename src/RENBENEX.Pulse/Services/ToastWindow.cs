@@ -113,7 +113,7 @@ var lifeCanvas = new Canvas
     ClipToBounds = true
 };
 
-// 1. Define the ECG trace (600 px wide, baseline at y=10)
+// Define the ECG trace (600 px wide, baseline at y=10)
 
 var ecgSegment = Geometry.Parse(
     "M -300,10 " +
@@ -190,7 +190,7 @@ var ecgSegment = Geometry.Parse(
     "L 300,10"
 );
 
-// 2. Assign Data
+// Assign Data
 var trace1 = new Path 
 { 
     StrokeThickness = 2, 
@@ -199,12 +199,12 @@ var trace1 = new Path
 };
 var trace2 = new Path { StrokeThickness = 2, StrokeLineJoin = PenLineJoin.Round, Data = ecgSegment };
 
-// 3. Colors (Cyan Pulse Theme)
+// Colors (Cyan Pulse Theme)
 var cyanBrush = new SolidColorBrush(Color.FromRgb(18, 201, 211));
 trace1.Stroke = cyanBrush;
 trace2.Stroke = cyanBrush;
 
-// 4. Sliding Animation Logic
+// Sliding Animation Logic
 // Move from 0 to -600 pixels (completely off the left)
 double scrollSpeedSeconds = 15.0; // Scroll speed
 
