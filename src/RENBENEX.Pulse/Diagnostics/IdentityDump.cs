@@ -47,7 +47,7 @@ public static class IdentityDump
         sb.AppendLine();
 
         // ---------------------------
-        // 0) Process basics
+        // Process basics
         // ---------------------------
         try
         {
@@ -68,7 +68,7 @@ public static class IdentityDump
         }
 
         // ---------------------------
-        // 1) Environment basics
+        // Environment basics
         // ---------------------------
         sb.AppendLine("== Environment ==");
         sb.AppendLine($"MachineName: {Environment.MachineName}");
@@ -77,7 +77,7 @@ public static class IdentityDump
         sb.AppendLine();
 
         // ---------------------------
-        // 2) Windows identity
+        // Windows identity
         // ---------------------------
         try
         {
