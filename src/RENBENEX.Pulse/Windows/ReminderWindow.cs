@@ -341,9 +341,9 @@ public sealed class ReminderWindow : Window
         };
 
         var restartBgRed = new SolidColorBrush(Color.FromRgb(232, 31, 31));
-        var restartFgRed = new SolidColorBrush(Color.FromRgb(255, 51, 51));
+        var restartBorderRed = new SolidColorBrush(Color.FromRgb(255, 51, 51));
         var restartHoverBg = new SolidColorBrush(Color.FromRgb(200, 58, 58));
-        var restartHoverFg = new SolidColorBrush(Color.FromRgb(226, 85, 85));
+        var restartHoverBorder = new SolidColorBrush(Color.FromRgb(226, 85, 85));
 
         _restartButton = new Button
         {
@@ -374,12 +374,12 @@ public sealed class ReminderWindow : Window
 
         var restartTrigger = new Trigger { Property = UIElement.IsMouseOverProperty, Value = true };
         restartTrigger.Setters.Add(new Setter(Control.BackgroundProperty, restartHoverBg, "border"));
-        restartTrigger.Setters.Add(new Setter(Control.BorderBrushProperty, restartHoverFg, "border"));
+        restartTrigger.Setters.Add(new Setter(Control.BorderBrushProperty, restartHoverBorder, "border"));
         restartTemplate.Triggers.Add(restartTrigger);
 
         _restartButton.Template = restartTemplate;
         _restartButton.Background = restartBgRed;
-        _restartButton.BorderBrush = restartFgRed;
+        _restartButton.BorderBrush = restartBorderRed;
         _restartButton.BorderThickness = new Thickness(1);
         _restartButton.Click += (_, __) => ConfirmAndRestart();
 
