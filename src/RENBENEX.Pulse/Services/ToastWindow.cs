@@ -343,7 +343,7 @@ cyanBrush.BeginAnimation(SolidColorBrush.ColorProperty, colorAnim);
         var redNormal = new SolidColorBrush(Color.FromRgb(232, 31, 31));
         var redLighter = new SolidColorBrush(Color.FromRgb(255, 51, 51));
         var redHover = new SolidColorBrush(Color.FromRgb(200, 58, 58));
-        var redPressed = new SolidColorBrush(Color.FromRgb(226, 85, 85));
+        var redHoverBorder = new SolidColorBrush(Color.FromRgb(226, 85, 85));
 
         var template = new ControlTemplate(typeof(Button));
         var border = new System.Windows.FrameworkElementFactory(typeof(Border));
@@ -362,7 +362,7 @@ cyanBrush.BeginAnimation(SolidColorBrush.ColorProperty, colorAnim);
 
         var trigger = new Trigger { Property = Button.IsMouseOverProperty, Value = true };
         trigger.Setters.Add(new Setter(Button.BackgroundProperty, redHover, "border"));
-        trigger.Setters.Add(new Setter(Button.BorderBrushProperty, redPressed, "border"));
+        trigger.Setters.Add(new Setter(Button.BorderBrushProperty, redHoverBorder, "border"));
         template.Triggers.Add(trigger);
 
         _restartButton.Template = template;
