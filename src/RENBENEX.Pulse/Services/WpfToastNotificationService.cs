@@ -29,7 +29,7 @@ public sealed class WpfToastNotificationService : INotificationService
         var config = _configProvider.GetConfig();
         
         // Calculate duration: interval in ms, minus 10 seconds to close before next tick drops in
-        int timeout = (int)System.Math.Clamp((config.NotificationIntervalMinutes * 60L * 1000) - 10000, 1000, int.MaxValue);
+        int timeout = (int)Math.Clamp((config.NotificationIntervalMinutes * 60L * 1000) - 10000, 1000, int.MaxValue);
 
         Application.Current.Dispatcher.Invoke(() =>
         {
